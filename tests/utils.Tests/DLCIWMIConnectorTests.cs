@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Management;
+using Xunit;
+
+namespace utils.Tests
+{
+    public class DLCIWMIConnectorTests
+    {
+        private static KeyValuePair<string, CimType> Value(string text, CimType type)
+        {
+            return new KeyValuePair<string, CimType>(text, type);
+        }
+
+        [Fact]
+        public void ConnectIsTrueLocallyAndFalseAndLoggedForAnotherMachine()
+        {
+            Assert.True(new DLCIWMIConnector(null).Connect());
+            Assert.True(new DLCIWMIConnector(Environment.MachineName).Connect());
+
+            TextWriter original = Console.Out;
+            StringWriter output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                Assert.False(new DLCIWMIConnector("unreachable-host").Connect());
+            }
+            finally
+            {
+                Console.SetOut(original);
+            }
+            Assert.Contains("DLCIWMIConnector::Connect : The RPC server is unavailable.", output.ToString());
+        }
+
+        [Fact]
+        public void CreateInstanceStoresOneInstanceWithParsedValuesThatQueriesFind()
+        {
+            DLCIWMIConnector connector = new DLCIWMIConnector(null);
+            connector.DeleteInstance("DLCI_Server");
+            connector.CreateInstance("DLCI_Server", new Dictionary<string, KeyValuePair<string, CimType>>
+            {
+                { "Name", Value("srv1", CimType.String) },
+                { "Enabled", Value("true", CimType.Boolean) },
+                { "Port", Value("443", CimType.UInt16) },
+                { "Retries", Value("3", CimType.UInt32) },
+            });
+
+            ManagementObjectCollection all = connector.GetAllAttributesInstances("DLCI_Server");
+            Assert.Equal(1, all.Count);
+            foreach (ManagementObject instance in all)
+            {
+                Assert.Equal(true, instance["Enabled"]);
+                Assert.Equal((short)443, instance["Port"]);
+                Assert.Equal(3, instance["Retries"]);
+            }
+            Assert.Equal(1, connector.GetInstances("SELECT * FROM DLCI_Server WHERE Name = 'srv1'").Count);
+            Assert.Equal(0, connector.GetInstances("SELECT * FROM DLCI_Server WHERE Name = 'srv2'").Count);
+        }
+
+        [Fact]
+        public void AValueItsTypeCannotParseThrowsAndStoresNothing()
+        {
+            DLCIWMIConnector connector = new DLCIWMIConnector(null);
+            connector.DeleteInstance("DLCI_Job");
+            Assert.Throws<FormatException>(() => connector.CreateInstance("DLCI_Job", new Dictionary<string, KeyValuePair<string, CimType>>
+            {
+                { "Name", Value("job1", CimType.String) },
+                { "Count", Value("many", CimType.UInt32) },
+            }));
+
+            Assert.Equal(0, connector.GetAllAttributesInstances("DLCI_Job").Count);
+        }
+
+        [Fact]
+        public void DeleteInstanceRemovesTheClass()
+        {
+            DLCIWMIConnector connector = new DLCIWMIConnector(null);
+            connector.CreateInstance("DLCI_Temp", new Dictionary<string, KeyValuePair<string, CimType>>
+            {
+                { "Name", Value("t1", CimType.String) },
+            });
+            Assert.Equal(1, connector.GetInstances("SELECT * FROM DLCI_Temp").Count);
+
+            connector.DeleteInstance("DLCI_Temp");
+            Assert.Equal(0, connector.GetInstances("SELECT * FROM DLCI_Temp").Count);
+        }
+    }
+}
