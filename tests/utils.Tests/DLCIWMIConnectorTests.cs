@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Management;
 using Xunit;
 
@@ -19,18 +18,8 @@ namespace utils.Tests
             Assert.True(new DLCIWMIConnector(null).Connect());
             Assert.True(new DLCIWMIConnector(Environment.MachineName).Connect());
 
-            TextWriter original = Console.Out;
-            StringWriter output = new StringWriter();
-            Console.SetOut(output);
-            try
-            {
-                Assert.False(new DLCIWMIConnector("unreachable-host").Connect());
-            }
-            finally
-            {
-                Console.SetOut(original);
-            }
-            Assert.Contains("DLCIWMIConnector::Connect : The RPC server is unavailable.", output.ToString());
+            string output = ConsoleOutput.Capture(() => Assert.False(new DLCIWMIConnector("unreachable-host").Connect()));
+            Assert.Contains("DLCIWMIConnector::Connect : The RPC server is unavailable.", output);
         }
 
         [Fact]

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Microsoft.Web.Administration;
 using Xunit;
 
@@ -15,21 +14,14 @@ namespace utils.Tests
             host.ApplicationPools.Add("Provisioning");
             host.CommitChanges();
 
-            TextWriter original = Console.Out;
-            StringWriter output = new StringWriter();
-            Console.SetOut(output);
-            try
+            string output = ConsoleOutput.Capture(() =>
             {
                 IISHelper.Instance.RecycleAppPool("Provisioning");
                 IISHelper.Instance.RecycleAppPool("provisioning");
                 IISHelper.Instance.RecycleAppPool("Unknown");
-            }
-            finally
-            {
-                Console.SetOut(original);
-            }
+            });
             Assert.Equal(new[] { "Recycled application pool Provisioning" },
-                output.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
+                output.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
         }
     }
 }
