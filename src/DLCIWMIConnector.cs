@@ -49,7 +49,7 @@ namespace utils
         {
 
             // This replaces the cached class, which the dictionary overload of CreateInstance then
-            // reuses even if it is given a different className.
+            // reuses when it is given the same className.
             _managementClass = new ManagementClass(_managementScope, new ManagementPath(className), null);
            
             return (_managementClass.CreateInstance());
@@ -60,9 +60,8 @@ namespace utils
         {
             ManagementObject inst = null;
            
-            // The class is built only when none is cached, so className is ignored after any
-            // earlier call has set _managementClass.
-            if (_managementClass == null)
+            // The class is built when none is cached or the cached one is another class.
+            if (_managementClass == null || _managementClass.Path.ClassName != className)
             {
                 _managementClass = new ManagementClass(_managementScope, new ManagementPath(className), null);
 
@@ -87,7 +86,7 @@ namespace utils
                         inst[attributeAndvalue.Key] = char.Parse(strAttValues);
                         break;
                     case CimType.DateTime:
-                        inst[attributeAndvalue.Key] = DateTime.Parse(strAttValues);
+                        inst[attributeAndvalue.Key] = ManagementDateTimeConverter.ToDmtfDateTime(DateTime.Parse(strAttValues));
                         break;
                     case CimType.Object:
                         inst[attributeAndvalue.Key] = strAttValues;
@@ -96,15 +95,13 @@ namespace utils
                         inst[attributeAndvalue.Key] = strAttValues;
                         break;
                     case CimType.UInt16:
-                        // The unsigned CIM types are filled from signed parsers, so values above
-                        // Int16, Int32 or Int64 maximum throw an OverflowException.
-                        inst[attributeAndvalue.Key] = Int16.Parse(strAttValues);
+                        inst[attributeAndvalue.Key] = UInt16.Parse(strAttValues);
                         break;
                     case CimType.UInt32:
-                        inst[attributeAndvalue.Key] = Int32.Parse(strAttValues);
+                        inst[attributeAndvalue.Key] = UInt32.Parse(strAttValues);
                         break;
                     case CimType.UInt64:
-                        inst[attributeAndvalue.Key] = Int64.Parse(strAttValues);
+                        inst[attributeAndvalue.Key] = UInt64.Parse(strAttValues);
                         break;
                 }
 
@@ -116,8 +113,11 @@ namespace utils
         public void DeleteInstance(string className )
         {
             _managementClass = new ManagementClass(_managementScope, new ManagementPath(className), null);
-            // Delete acts on the path given, here a class path.
-            _managementClass.Delete();
+            // Each instance of the class is deleted; the class itself stays.
+            foreach (ManagementObject instance in _managementClass.GetInstances())
+            {
+                instance.Delete();
+            }
         }
        /// <summary>
        /// Returns false and logs the error instead of throwing, so callers must check the result.

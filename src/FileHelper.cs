@@ -32,12 +32,13 @@ namespace utils
         {
             try
             {
-                // On a read failure the reader is not closed.
-                StreamReader reader = new StreamReader(filePath);
-                StringBuilder content = new StringBuilder();
-                content.Append(reader.ReadToEnd());
-                reader.Close();
-                return content.ToString();
+                using (StreamReader reader = new StreamReader(filePath))
+                {
+                    StringBuilder content = new StringBuilder();
+                    content.Append(reader.ReadToEnd());
+                    reader.Close();
+                    return content.ToString();
+                }
             }
             catch (Exception ex)
             {

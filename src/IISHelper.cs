@@ -32,17 +32,19 @@ namespace utils
         {
             try
             {
-                ServerManager serverManager = new ServerManager();
-                ApplicationPoolCollection appPools = serverManager.ApplicationPools;
-                foreach (ApplicationPool appPool in appPools)
+                using (ServerManager serverManager = new ServerManager())
                 {
-                    if (appPool.Name == poolName)
+                    ApplicationPoolCollection appPools = serverManager.ApplicationPools;
+                    foreach (ApplicationPool appPool in appPools)
                     {
-                        appPool.Recycle();
+                        if (appPool.Name == poolName)
+                        {
+                            appPool.Recycle();
+                        }
                     }
+                    // Changes are committed after the loop.
+                    serverManager.CommitChanges();
                 }
-                // Changes are committed after the loop.
-                serverManager.CommitChanges();
             }
             catch (Exception)
             {

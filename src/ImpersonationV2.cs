@@ -124,10 +124,11 @@ namespace utils
                             , LOGON32_PROVIDER_DEFAULT
                             , ref tokenHandle
                             );
+                    // The error code is read right after LogonUser, before logging can overwrite it.
+                    int lastErrorCode = Marshal.GetLastWin32Error();
                     Logger.getLogger().Info("LogonUser: returnValue=" + rVal);
 
-                    // LogonUser returns nonzero on success. The error code is read right after a
-                    // failure, before another API call can overwrite it.
+                    // LogonUser returns nonzero on success.
                     if (rVal != 0)
                     {
                         // The constant value 2 is passed as the impersonation level, which selects
@@ -149,7 +150,7 @@ namespace utils
                     else
                     {
                         // only set error code if the logon failed.
-                        m_lastErrorCode = Marshal.GetLastWin32Error();
+                        m_lastErrorCode = lastErrorCode;
                     }
                 }
                 // Failure path: closes whichever handles were opened. If RevertToSelf fails, no

@@ -201,28 +201,32 @@ namespace utils
                 {
                     m_impersonator.impersonateConsoleAdmin();
                 }
-
-                RegistryKey R_Key;
-                // The write location follows the machine bitness, not the view the getters try
-                // first.
-                if (DPAPI.DPAPIUtils.Is64BitMachine)
+                try
                 {
-                    R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Wow6432Node\\TORRITIX\\Provisioning Service\\Repository");
+                    RegistryKey R_Key;
+                    // The write location follows the machine bitness, not the view the getters try
+                    // first.
+                    if (DPAPI.DPAPIUtils.Is64BitMachine)
+                    {
+                        R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Wow6432Node\\TORRITIX\\Provisioning Service\\Repository");
+                    }
+                    else
+                    {
+                        R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\TORRITIX\\Provisioning Service\\Repository");
+                    }
+
+                    // Stored encrypted; the getter decrypts. A value written here in plain text would
+                    // not read back through Decrypt.
+                    string enpwd = DPAPI.DPAPI.Encrypt(value);
+
+                    R_Key.SetValue("UserID", enpwd);
                 }
-                else
+                finally
                 {
-                    R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\TORRITIX\\Provisioning Service\\Repository");
-                }
-
-                // Stored encrypted; the getter decrypts. A value written here in plain text would
-                // not read back through Decrypt.
-                string enpwd = DPAPI.DPAPI.Encrypt(value);
-
-                R_Key.SetValue("UserID", enpwd);
-
-                if (b_ImpersonateUser)
-                {
-                    m_impersonator.impersonateUserUndo();
+                    if (b_ImpersonateUser)
+                    {
+                        m_impersonator.impersonateUserUndo();
+                    }
                 }
             }
         }
@@ -324,22 +328,26 @@ namespace utils
                 {
                     m_impersonator.impersonateConsoleAdmin();
                 }
-
-                RegistryKey R_Key;
-                if (DPAPI.DPAPIUtils.Is64BitMachine)
+                try
                 {
-                    R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Wow6432Node\\TORRITIX\\Provisioning Service\\Repository");
+                    RegistryKey R_Key;
+                    if (DPAPI.DPAPIUtils.Is64BitMachine)
+                    {
+                        R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Wow6432Node\\TORRITIX\\Provisioning Service\\Repository");
+                    }
+                    else
+                    {
+                        R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\TORRITIX\\Provisioning Service\\Repository");
+                    }
+
+                    R_Key.SetValue("ADUserID", DPAPI.DPAPI.Encrypt(value));
                 }
-                else
+                finally
                 {
-                    R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\TORRITIX\\Provisioning Service\\Repository");
-                }
-
-                R_Key.SetValue("ADUserID", DPAPI.DPAPI.Encrypt(value));
-
-                if (b_ImpersonateUser)
-                {
-                    m_impersonator.impersonateUserUndo();
+                    if (b_ImpersonateUser)
+                    {
+                        m_impersonator.impersonateUserUndo();
+                    }
                 }
             }
         }
@@ -362,24 +370,28 @@ namespace utils
                     m_impersonator.impersonateConsoleAdmin();
                     Logger.getLogger().Info("b_ImpersonateUser=" + b_ImpersonateUser);
                 }
-
-                RegistryKey R_Key;
-                if (DPAPI.DPAPIUtils.Is64BitMachine)
+                try
                 {
-                    R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Wow6432Node\\TORRITIX\\Provisioning Service\\Repository");
+                    RegistryKey R_Key;
+                    if (DPAPI.DPAPIUtils.Is64BitMachine)
+                    {
+                        R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Wow6432Node\\TORRITIX\\Provisioning Service\\Repository");
+                    }
+                    else
+                    {
+                        R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\TORRITIX\\Provisioning Service\\Repository");
+                    }
+
+                    // The value is written under the name CIAdminID, not CIUserID; getUserFromUserID
+                    // and getDomainFromUserID read that same name.
+                    R_Key.SetValue("CIAdminID", DPAPI.DPAPI.Encrypt(value));
                 }
-                else
+                finally
                 {
-                    R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\TORRITIX\\Provisioning Service\\Repository");
-                }
-
-                // The value is written under the name CIAdminID, not CIUserID; getUserFromUserID
-                // and getDomainFromUserID read that same name.
-                R_Key.SetValue("CIAdminID", DPAPI.DPAPI.Encrypt(value));
-
-                if (b_ImpersonateUser)
-                {
-                    m_impersonator.impersonateUserUndo();
+                    if (b_ImpersonateUser)
+                    {
+                        m_impersonator.impersonateUserUndo();
+                    }
                 }
             }
         }
@@ -408,22 +420,26 @@ namespace utils
                 {
                     m_impersonator.impersonateConsoleAdmin();
                 } 
-
-                RegistryKey R_Key;
-                if (DPAPI.DPAPIUtils.Is64BitMachine)
+                try
                 {
-                    R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Wow6432Node\\TORRITIX\\Provisioning Service\\Repository");
+                    RegistryKey R_Key;
+                    if (DPAPI.DPAPIUtils.Is64BitMachine)
+                    {
+                        R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Wow6432Node\\TORRITIX\\Provisioning Service\\Repository");
+                    }
+                    else
+                    {
+                        R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\TORRITIX\\Provisioning Service\\Repository");
+                    }
+
+                    R_Key.SetValue("CIPassword", DPAPI.DPAPI.Encrypt(value));
                 }
-                else
+                finally
                 {
-                    R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\TORRITIX\\Provisioning Service\\Repository");
-                }
-
-                R_Key.SetValue("CIPassword", DPAPI.DPAPI.Encrypt(value));
-
-                if (b_ImpersonateUser)
-                {
-                    m_impersonator.impersonateUserUndo();
+                    if (b_ImpersonateUser)
+                    {
+                        m_impersonator.impersonateUserUndo();
+                    }
                 }
             }
         }
@@ -461,22 +477,26 @@ namespace utils
                 {
                     m_impersonator.impersonateConsoleAdmin();
                 }
-
-                RegistryKey R_Key;
-                if (DPAPI.DPAPIUtils.Is64BitMachine)
+                try
                 {
-                    R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Wow6432Node\\TORRITIX\\Provisioning Service\\Repository");
+                    RegistryKey R_Key;
+                    if (DPAPI.DPAPIUtils.Is64BitMachine)
+                    {
+                        R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Wow6432Node\\TORRITIX\\Provisioning Service\\Repository");
+                    }
+                    else
+                    {
+                        R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\TORRITIX\\Provisioning Service\\Repository");
+                    }
+
+                    R_Key.SetValue("CIDomain", DPAPI.DPAPI.Encrypt(value));
                 }
-                else
+                finally
                 {
-                    R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\TORRITIX\\Provisioning Service\\Repository");
-                }
-
-                R_Key.SetValue("CIDomain", DPAPI.DPAPI.Encrypt(value));
-
-                if (b_ImpersonateUser)
-                {
-                    m_impersonator.impersonateUserUndo();
+                    if (b_ImpersonateUser)
+                    {
+                        m_impersonator.impersonateUserUndo();
+                    }
                 }
             }
         }
@@ -576,22 +596,26 @@ namespace utils
                 {
                     m_impersonator.impersonateConsoleAdmin();
                 }
-
-                RegistryKey R_Key;
-                if (DPAPI.DPAPIUtils.Is64BitMachine)
+                try
                 {
-                    R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Wow6432Node\\TORRITIX\\Provisioning Service\\Repository");
+                    RegistryKey R_Key;
+                    if (DPAPI.DPAPIUtils.Is64BitMachine)
+                    {
+                        R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Wow6432Node\\TORRITIX\\Provisioning Service\\Repository");
+                    }
+                    else
+                    {
+                        R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\TORRITIX\\Provisioning Service\\Repository");
+                    }
+
+                    R_Key.SetValue("ADDomain", DPAPI.DPAPI.Encrypt(value));
                 }
-                else
+                finally
                 {
-                    R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\TORRITIX\\Provisioning Service\\Repository");
-                }
-
-                R_Key.SetValue("ADDomain", DPAPI.DPAPI.Encrypt(value));
-
-                if (b_ImpersonateUser)
-                {
-                    m_impersonator.impersonateUserUndo();
+                    if (b_ImpersonateUser)
+                    {
+                        m_impersonator.impersonateUserUndo();
+                    }
                 }
             }
         }
@@ -623,27 +647,31 @@ namespace utils
                 {
                     m_impersonator.impersonateConsoleAdmin();
                 }
+                try
+                {
+                    RegistryKey R_Key;
+                    if (DPAPI.DPAPIUtils.Is64BitMachine)
+                    {
+                        R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Wow6432Node\\TORRITIX\\Provisioning Service\\Repository");
+                    }
+                    else
+                    {
+                        R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\TORRITIX\\Provisioning Service\\Repository");
+                    }
 
-                RegistryKey R_Key;
-                if (DPAPI.DPAPIUtils.Is64BitMachine)
-                {
-                    R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Wow6432Node\\TORRITIX\\Provisioning Service\\Repository");
+                    // A null value leaves the stored path unchanged instead of clearing it. SetValue
+                    // would throw on null in any case.
+                    if (value != null)
+                    {
+                        R_Key.SetValue("ADCertPath", String.Copy(value));
+                    }
                 }
-                else
+                finally
                 {
-                    R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\TORRITIX\\Provisioning Service\\Repository");
-                }
-
-                // A null value leaves the stored path unchanged instead of clearing it. SetValue
-                // would throw on null in any case.
-                if (value != null)
-                {
-                    R_Key.SetValue("ADCertPath", String.Copy(value));
-                }
-
-                if (b_ImpersonateUser)
-                {
-                    m_impersonator.impersonateUserUndo();
+                    if (b_ImpersonateUser)
+                    {
+                        m_impersonator.impersonateUserUndo();
+                    }
                 }
             }
         }
@@ -672,22 +700,27 @@ namespace utils
                 {
                     m_impersonator.impersonateConsoleAdmin();
                 }
-                RegistryKey R_Key;
-                if (DPAPI.DPAPIUtils.Is64BitMachine)
+                try
                 {
-                    R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Wow6432Node\\TORRITIX\\Provisioning Service\\Repository");
+                    RegistryKey R_Key;
+                    if (DPAPI.DPAPIUtils.Is64BitMachine)
+                    {
+                        R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Wow6432Node\\TORRITIX\\Provisioning Service\\Repository");
+                    }
+                    else
+                    {
+                        R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\TORRITIX\\Provisioning Service\\Repository");
+                    }
+                    // Plain text. SetValue throws ArgumentNullException on null, after impersonation
+                    // has already started.
+                    R_Key.SetValue("SiteServerHostName", value);
                 }
-                else
+                finally
                 {
-                    R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\TORRITIX\\Provisioning Service\\Repository");
-                }
-                // Plain text. SetValue throws ArgumentNullException on null, after impersonation
-                // has already started.
-                R_Key.SetValue("SiteServerHostName", value);
-
-                if (b_ImpersonateUser)
-                {
-                    m_impersonator.impersonateUserUndo();
+                    if (b_ImpersonateUser)
+                    {
+                        m_impersonator.impersonateUserUndo();
+                    }
                 }
             }
         }
@@ -720,24 +753,28 @@ namespace utils
                 {
                     m_impersonator.impersonateConsoleAdmin();
                 }
-
-                RegistryKey R_Key;
-                if (DPAPI.DPAPIUtils.Is64BitMachine)
+                try
                 {
-                    R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Wow6432Node\\TORRITIX\\Provisioning Service\\Repository");
+                    RegistryKey R_Key;
+                    if (DPAPI.DPAPIUtils.Is64BitMachine)
+                    {
+                        R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Wow6432Node\\TORRITIX\\Provisioning Service\\Repository");
+                    }
+                    else
+                    {
+                        R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\TORRITIX\\Provisioning Service\\Repository");
+                    }
+
+                    // Written as is; DPAPI routines that take an entropy from here depend on this
+                    // value staying unchanged once the secrets are encrypted.
+                    R_Key.SetValue("InstallData", value);
                 }
-                else
+                finally
                 {
-                    R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\TORRITIX\\Provisioning Service\\Repository");
-                }
-
-                // Written as is; DPAPI routines that take an entropy from here depend on this
-                // value staying unchanged once the secrets are encrypted.
-                R_Key.SetValue("InstallData", value);
-
-                if (b_ImpersonateUser)
-                {
-                    m_impersonator.impersonateUserUndo();
+                    if (b_ImpersonateUser)
+                    {
+                        m_impersonator.impersonateUserUndo();
+                    }
                 }
             }
         }
@@ -767,21 +804,26 @@ namespace utils
                 {
                     m_impersonator.impersonateConsoleAdmin();
                 }
-                RegistryKey R_Key;
-                if (DPAPI.DPAPIUtils.Is64BitMachine)
+                try
                 {
-                    R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Wow6432Node\\TORRITIX\\Provisioning Service\\Repository");
-                }
-                else
-                {
-                    R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\TORRITIX\\Provisioning Service\\Repository");
-                }
+                    RegistryKey R_Key;
+                    if (DPAPI.DPAPIUtils.Is64BitMachine)
+                    {
+                        R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Wow6432Node\\TORRITIX\\Provisioning Service\\Repository");
+                    }
+                    else
+                    {
+                        R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\TORRITIX\\Provisioning Service\\Repository");
+                    }
 
-                R_Key.SetValue("ADServer", value);
-
-                if (b_ImpersonateUser)
+                    R_Key.SetValue("ADServer", value);
+                }
+                finally
                 {
-                    m_impersonator.impersonateUserUndo();
+                    if (b_ImpersonateUser)
+                    {
+                        m_impersonator.impersonateUserUndo();
+                    }
                 }
             }
         }
@@ -820,24 +862,28 @@ namespace utils
                 {
                     m_impersonator.impersonateConsoleAdmin();
                 }
-
-                RegistryKey R_Key;
-                if (DPAPI.DPAPIUtils.Is64BitMachine)
+                try
                 {
-                    R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Wow6432Node\\TORRITIX\\Provisioning Service\\Repository");
+                    RegistryKey R_Key;
+                    if (DPAPI.DPAPIUtils.Is64BitMachine)
+                    {
+                        R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Wow6432Node\\TORRITIX\\Provisioning Service\\Repository");
+                    }
+                    else
+                    {
+                        R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\TORRITIX\\Provisioning Service\\Repository");
+                    }
+
+                    // Stored through bool.ToString as "True" or "False"; TryParse in the getter
+                    // accepts both, in any case.
+                    R_Key.SetValue("ADEnable", value);
                 }
-                else
+                finally
                 {
-                    R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\TORRITIX\\Provisioning Service\\Repository");
-                }
-
-                // Stored through bool.ToString as "True" or "False"; TryParse in the getter
-                // accepts both, in any case.
-                R_Key.SetValue("ADEnable", value);
-
-                if (b_ImpersonateUser)
-                {
-                    m_impersonator.impersonateUserUndo();
+                    if (b_ImpersonateUser)
+                    {
+                        m_impersonator.impersonateUserUndo();
+                    }
                 }
             }
         }
@@ -883,23 +929,27 @@ namespace utils
                 {
                     m_impersonator.impersonateConsoleAdmin();
                 }
-
-                RegistryKey R_Key;
-                if (DPAPI.DPAPIUtils.Is64BitMachine)
+                try
                 {
-                    R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Wow6432Node\\TORRITIX\\Provisioning Service\\Repository");
+                    RegistryKey R_Key;
+                    if (DPAPI.DPAPIUtils.Is64BitMachine)
+                    {
+                        R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Wow6432Node\\TORRITIX\\Provisioning Service\\Repository");
+                    }
+                    else
+                    {
+                        R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\TORRITIX\\Provisioning Service\\Repository");
+                    }
+
+                    string pwd = DPAPI.DPAPI.Encrypt(value);
+                    R_Key.SetValue("Password", pwd);
                 }
-                else
+                finally
                 {
-                    R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\TORRITIX\\Provisioning Service\\Repository");
-                }
-
-                string pwd = DPAPI.DPAPI.Encrypt(value);
-                R_Key.SetValue("Password", pwd);
-
-                if (b_ImpersonateUser)
-                {
-                    m_impersonator.impersonateUserUndo();
+                    if (b_ImpersonateUser)
+                    {
+                        m_impersonator.impersonateUserUndo();
+                    }
                 }
             }
         }
@@ -934,25 +984,29 @@ namespace utils
                 {
                     m_impersonator.impersonateConsoleAdmin();
                 }
-
-                // Written as lowercase text, which matches the comparison in the getter.
-                string strValidate = (value) ? "true" : "false";
-
-                RegistryKey R_Key;
-                if (DPAPI.DPAPIUtils.Is64BitMachine)
+                try
                 {
-                    R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Wow6432Node\\TORRITIX\\Provisioning Service\\Repository");
+                    // Written as lowercase text, which matches the comparison in the getter.
+                    string strValidate = (value) ? "true" : "false";
+
+                    RegistryKey R_Key;
+                    if (DPAPI.DPAPIUtils.Is64BitMachine)
+                    {
+                        R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Wow6432Node\\TORRITIX\\Provisioning Service\\Repository");
+                    }
+                    else
+                    {
+                        R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\TORRITIX\\Provisioning Service\\Repository");
+                    }
+
+                    R_Key.SetValue("CheckAuthorization", strValidate);
                 }
-                else
+                finally
                 {
-                    R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\TORRITIX\\Provisioning Service\\Repository");
-                }
-
-                R_Key.SetValue("CheckAuthorization", strValidate);
-
-                if (b_ImpersonateUser)
-                {
-                    m_impersonator.impersonateUserUndo();
+                    if (b_ImpersonateUser)
+                    {
+                        m_impersonator.impersonateUserUndo();
+                    }
                 }
             }
         }
@@ -1047,23 +1101,28 @@ namespace utils
                 {
                     m_impersonator.impersonateConsoleAdmin();
                 }
-                string strValidate = (value) ? "true" : "false";
-
-                RegistryKey R_Key;
-                if (DPAPI.DPAPIUtils.Is64BitMachine)
+                try
                 {
-                    R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Wow6432Node\\TORRITIX\\Provisioning Service\\Repository");
+                    string strValidate = (value) ? "true" : "false";
+
+                    RegistryKey R_Key;
+                    if (DPAPI.DPAPIUtils.Is64BitMachine)
+                    {
+                        R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Wow6432Node\\TORRITIX\\Provisioning Service\\Repository");
+                    }
+                    else
+                    {
+                        R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\TORRITIX\\Provisioning Service\\Repository");
+                    }
+
+                    R_Key.SetValue("TestConsoleEnabled", strValidate);
                 }
-                else
+                finally
                 {
-                    R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\TORRITIX\\Provisioning Service\\Repository");
-                }
-
-                R_Key.SetValue("TestConsoleEnabled", strValidate);
-
-                if (b_ImpersonateUser)
-                {
-                    m_impersonator.impersonateUserUndo();
+                    if (b_ImpersonateUser)
+                    {
+                        m_impersonator.impersonateUserUndo();
+                    }
                 }
             }
         }

@@ -88,8 +88,8 @@ namespace utils
                 xmlStream.Seek(0, SeekOrigin.Begin);
                 Byte[] arrResult = new Byte[xmlStream.Length];
                 xmlStream.Read(arrResult, 0, (int)xmlStream.Length);
-                // The bytes are decoded as ASCII regardless of the encoding the serializer wrote.
-                StringResult = System.Text.Encoding.ASCII.GetString(arrResult, 0, (int)xmlStream.Length);
+                // The serializer writes UTF-8, so the bytes are decoded as UTF-8.
+                StringResult = System.Text.Encoding.UTF8.GetString(arrResult, 0, (int)xmlStream.Length);
                 return StringResult;
             }
             catch (Exception e)
@@ -114,7 +114,7 @@ namespace utils
                 xmlStream.Seek(0, SeekOrigin.Begin);
                 Byte[] arrResult = new Byte[xmlStream.Length];
                 xmlStream.Read(arrResult, 0, (int)xmlStream.Length);
-                StringResult = System.Text.Encoding.ASCII.GetString(arrResult, 0, (int)xmlStream.Length);
+                StringResult = System.Text.Encoding.UTF8.GetString(arrResult, 0, (int)xmlStream.Length);
                 return StringResult;
             }
             catch (Exception e)

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace Microsoft.Web.Administration
 {
-    public class ServerManager
+    public class ServerManager : IDisposable
     {
         private static List<ApplicationPool> s_committedPools = new List<ApplicationPool>();
 
@@ -20,6 +20,10 @@ namespace Microsoft.Web.Administration
         public void CommitChanges()
         {
             s_committedPools = new List<ApplicationPool>(m_applicationPools.Pools);
+        }
+
+        public void Dispose()
+        {
         }
     }
 

@@ -72,6 +72,18 @@ namespace System.Management
         {
             Path = path;
         }
+
+        /// <summary>
+        /// The class part of the path: after any namespace and before any keys.
+        /// </summary>
+        public string ClassName
+        {
+            get
+            {
+                string name = Path.Substring(Path.LastIndexOf(':') + 1);
+                return name.Split('.')[0];
+            }
+        }
     }
 
     public class ObjectGetOptions
@@ -92,17 +104,15 @@ namespace System.Management
         {
             m_scope = scope;
             m_className = path.Path;
+            Path = path;
         }
+
+        public ManagementPath Path { get; private set; }
 
         public ManagementObject CreateInstance()
         {
             m_scope.Classes();
             return new ManagementObject(m_scope, m_className);
-        }
-
-        public void Delete()
-        {
-            m_scope.Classes().Remove(m_className);
         }
 
         public ManagementObjectCollection GetInstances()
@@ -137,6 +147,11 @@ namespace System.Management
             set { m_properties[propertyName] = value; }
         }
 
+        public void Delete()
+        {
+            m_scope.Instances(m_className).Remove(this);
+        }
+
         /// <summary>
         /// Stores the instance in its class, creating the class on first use.
         /// </summary>
@@ -151,6 +166,20 @@ namespace System.Management
             {
                 classes[m_className].Add(this);
             }
+        }
+    }
+
+    public static class ManagementDateTimeConverter
+    {
+        /// <summary>
+        /// The DMTF form that CIM datetime properties hold: yyyyMMddHHmmss.ffffff and the offset
+        /// from UTC in minutes, e.g. 20261214103000.000000+060.
+        /// </summary>
+        public static string ToDmtfDateTime(DateTime date)
+        {
+            TimeSpan offset = date.Kind == DateTimeKind.Utc ? TimeSpan.Zero : TimeZoneInfo.Local.GetUtcOffset(date);
+            return date.ToString("yyyyMMddHHmmss.ffffff", CultureInfo.InvariantCulture)
+                + (offset < TimeSpan.Zero ? "-" : "+") + Math.Abs((int)offset.TotalMinutes).ToString("000", CultureInfo.InvariantCulture);
         }
     }
 

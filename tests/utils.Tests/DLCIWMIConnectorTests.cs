@@ -33,6 +33,7 @@ namespace utils.Tests
                 { "Enabled", Value("true", CimType.Boolean) },
                 { "Port", Value("443", CimType.UInt16) },
                 { "Retries", Value("3", CimType.UInt32) },
+                { "Started", Value("2026-12-14 10:30:00", CimType.DateTime) },
             });
 
             ManagementObjectCollection all = connector.GetAllAttributesInstances("DLCI_Server");
@@ -40,11 +41,19 @@ namespace utils.Tests
             foreach (ManagementObject instance in all)
             {
                 Assert.Equal(true, instance["Enabled"]);
-                Assert.Equal((short)443, instance["Port"]);
-                Assert.Equal(3, instance["Retries"]);
+                Assert.Equal((ushort)443, instance["Port"]);
+                Assert.Equal(3u, instance["Retries"]);
+                Assert.StartsWith("20261214103000.000000", (string)instance["Started"]);
             }
             Assert.Equal(1, connector.GetInstances("SELECT * FROM DLCI_Server WHERE Name = 'srv1'").Count);
             Assert.Equal(0, connector.GetInstances("SELECT * FROM DLCI_Server WHERE Name = 'srv2'").Count);
+
+            connector.CreateInstance("DLCI_Share", new Dictionary<string, KeyValuePair<string, CimType>>
+            {
+                { "Name", Value("share1", CimType.String) },
+            });
+            Assert.Equal(1, connector.GetInstances("SELECT * FROM DLCI_Share").Count);
+            Assert.Equal(1, connector.GetInstances("SELECT * FROM DLCI_Server").Count);
         }
 
         [Fact]
@@ -62,7 +71,7 @@ namespace utils.Tests
         }
 
         [Fact]
-        public void DeleteInstanceRemovesTheClass()
+        public void DeleteInstanceRemovesTheInstancesOfTheClass()
         {
             DLCIWMIConnector connector = new DLCIWMIConnector(null);
             connector.CreateInstance("DLCI_Temp", new Dictionary<string, KeyValuePair<string, CimType>>

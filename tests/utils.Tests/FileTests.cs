@@ -35,7 +35,7 @@ namespace utils.Tests
         [Fact]
         public void SerializeWritesTheObjectsXmlToAFileAndToStrings()
         {
-            Error error = new Error(Error.ErrorCode.NOT_READY, "warming up");
+            Error error = new Error(Error.ErrorCode.NOT_READY, "warming up the café");
             string path = NewFolder() + ".xml";
             SerializerHelper.Instance.Serialize("Error", error, path);
 
@@ -45,7 +45,7 @@ namespace utils.Tests
                 SerializerHelper.Instance.SerializeToString(new XmlSerializer(typeof(Error)), error) })
             {
                 Assert.Contains("<ECode>NOT_READY</ECode>", xml);
-                Assert.Contains("<ErrorDescription>warming up</ErrorDescription>", xml);
+                Assert.Contains("<ErrorDescription>warming up the café</ErrorDescription>", xml);
             }
         }
     }

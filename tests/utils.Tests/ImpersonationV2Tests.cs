@@ -1,3 +1,4 @@
+using System;
 using System.Security;
 using System.Security.Principal;
 using DLC.ConfigUtility.Common;
@@ -68,6 +69,23 @@ namespace utils.Tests
             }
             Assert.Equal("admin-written.example.test", m_registry.SiteServerHostName);
             Assert.Equal(m_originalName, WindowsIdentity.GetCurrent().Name);
+        }
+
+        [Fact]
+        public void SetterThatThrowsWhileImpersonatingStillRestoresTheIdentity()
+        {
+            m_registry.CIUserID = "nobody";
+            m_registry.CIPassword = "ci-secret";
+            m_registry.EnableImpersonateUser = true;
+            try
+            {
+                Assert.ThrowsAny<Exception>(() => m_registry.SiteServerHostName = null);
+                Assert.Equal(m_originalName, WindowsIdentity.GetCurrent().Name);
+            }
+            finally
+            {
+                m_registry.EnableImpersonateUser = false;
+            }
         }
 
         [Fact]
