@@ -73,8 +73,8 @@ namespace utils
 
                 // Only logged. HostingEnvironment yields null outside an ASP.NET host, and string
                 // concatenation turns that into an empty string.
-                String applicationPath1 = System.Web.Hosting.HostingEnvironment.ApplicationPhysicalPath;
-                Logger.getLogger().Info("RegistryRef: init(): ApplicationPhysicalPath is " + applicationPath1);
+                String applicationPath = System.Web.Hosting.HostingEnvironment.ApplicationPhysicalPath;
+                Logger.getLogger().Info("RegistryRef: init(): ApplicationPhysicalPath is " + applicationPath);
 
                 // Native view first. On a 64-bit machine a 32-bit process is redirected to
                 // Wow6432Node by the registry itself, so the second lookup matters for 64-bit
@@ -156,8 +156,7 @@ namespace utils
                     }
                 }
                 // A non-string registry value would throw InvalidCastException on this cast.
-                String rootDirectory = (String)rk.GetValue("RepositoryDirectory");
-                return rootDirectory;
+                return (String)rk.GetValue("RepositoryDirectory");
             }
         }
 
@@ -189,8 +188,7 @@ namespace utils
                     return "root";
                 }
 
-                string pwd = DPAPI.DPAPI.Decrypt(userName);
-                return pwd;
+                return DPAPI.DPAPI.Decrypt(userName);
             }
 
             set
@@ -217,9 +215,7 @@ namespace utils
 
                     // Stored encrypted; the getter decrypts. A value written here in plain text would
                     // not read back through Decrypt.
-                    string enpwd = DPAPI.DPAPI.Encrypt(value);
-
-                    R_Key.SetValue("UserID", enpwd);
+                    R_Key.SetValue("UserID", DPAPI.DPAPI.Encrypt(value));
                 }
                 finally
                 {
@@ -266,8 +262,7 @@ namespace utils
                 // Boolean.Parse throws on anything other than true or false (case-insensitive,
                 // surrounding whitespace allowed); that case is mapped to false.
                 try{
-                    Boolean registerRACValue = Boolean.Parse(RegisterItem);
-                    return registerRACValue;
+                    return Boolean.Parse(RegisterItem);
                 }
                 catch(Exception)
                 {
@@ -319,8 +314,7 @@ namespace utils
 
                 // The value is passed to Decrypt even when it is absent, so the result for a
                 // missing ADUserID depends on how Decrypt treats null.
-                string pwd = DPAPI.DPAPI.Decrypt((string)rk.GetValue("ADUserID"));
-                return pwd;
+                return DPAPI.DPAPI.Decrypt((string)rk.GetValue("ADUserID"));
             }
             set
             {
@@ -411,8 +405,7 @@ namespace utils
                     }
                 }
 
-                string pwd = DPAPI.DPAPI.Decrypt((string)rk.GetValue("CIPassword"));
-                return pwd;
+                return DPAPI.DPAPI.Decrypt((string)rk.GetValue("CIPassword"));
             }
             set
             {
@@ -468,8 +461,7 @@ namespace utils
 
                 // A non-empty CIDomain is taken as encrypted; a plain-text value placed here by
                 // hand would go to Decrypt as is.
-                string pwd = DPAPI.DPAPI.Decrypt(domain);
-                return pwd;
+                return DPAPI.DPAPI.Decrypt(domain);
             }
             set
             {
@@ -587,8 +579,7 @@ namespace utils
                     }
                 }
 
-                string pwd = DPAPI.DPAPI.Decrypt((string)rk.GetValue("ADDomain"));
-                return pwd;
+                return DPAPI.DPAPI.Decrypt((string)rk.GetValue("ADDomain"));
             }
             set
             {
@@ -638,8 +629,7 @@ namespace utils
                     }
                 }
 
-                string pwd = (string)rk.GetValue("ADCertPath");
-                return pwd;
+                return (string)rk.GetValue("ADCertPath");
             }
             set
             {
@@ -663,7 +653,7 @@ namespace utils
                     // would throw on null in any case.
                     if (value != null)
                     {
-                        R_Key.SetValue("ADCertPath", String.Copy(value));
+                        R_Key.SetValue("ADCertPath", value);
                     }
                 }
                 finally
@@ -691,8 +681,7 @@ namespace utils
                     }
                 }
 
-                string pwd = (string)rk.GetValue("SiteServerHostName");
-                return pwd;
+                return (string)rk.GetValue("SiteServerHostName");
             }
             set
             {
@@ -744,8 +733,7 @@ namespace utils
                     }
                 }
 
-                string installData = (string)rk.GetValue("InstallData");
-                return installData;
+                return (string)rk.GetValue("InstallData");
             }
             set
             {
@@ -795,8 +783,7 @@ namespace utils
                 }
 
                 // Plain text, and null when absent.
-                string pwd = (string)rk.GetValue("ADServer");
-                return pwd;
+                return (string)rk.GetValue("ADServer");
             }
             set
             {
@@ -850,11 +837,11 @@ namespace utils
                 {
                     return false;
                 }
-                Boolean pwd;
+                Boolean enabled;
                 // TryParse leaves false in the out value when parsing fails, so any text that does
                 // not parse reads as false.
-                Boolean.TryParse(bValue, out pwd);
-                return pwd;
+                Boolean.TryParse(bValue, out enabled);
+                return enabled;
             }
             set
             {
@@ -920,8 +907,7 @@ namespace utils
 
                 // Decrypt must accept what Encrypt produced in the setter; values written by hand
                 // in plain text go through Decrypt as they are.
-                string password = DPAPI.DPAPI.Decrypt(pwd);
-                return password;
+                return DPAPI.DPAPI.Decrypt(pwd);
             }
             set
             {
@@ -941,8 +927,7 @@ namespace utils
                         R_Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\TORRITIX\\Provisioning Service\\Repository");
                     }
 
-                    string pwd = DPAPI.DPAPI.Encrypt(value);
-                    R_Key.SetValue("Password", pwd);
+                    R_Key.SetValue("Password", DPAPI.DPAPI.Encrypt(value));
                 }
                 finally
                 {
@@ -975,8 +960,7 @@ namespace utils
                 if (String.IsNullOrEmpty(validate))
                     return false;
 
-                bool ret = (validate.ToLower().Trim().Equals("true")) ? true : false;
-                return ret;
+                return validate.ToLower().Trim().Equals("true");
             }
             set
             {
@@ -1035,8 +1019,7 @@ namespace utils
                 {
                     return false;
                 }
-                bool pwd = (bValue.ToLower().Trim().Equals("true")) ? true : false;
-                return pwd;
+                return bValue.ToLower().Trim().Equals("true");
             }
         }
 
@@ -1063,8 +1046,7 @@ namespace utils
                 {
                     return false;
                 }
-                bool pwd = (bValue.ToLower().Trim().Equals("true")) ? true : false;
-                return pwd;
+                return bValue.ToLower().Trim().Equals("true");
             }
         }
 
@@ -1092,8 +1074,7 @@ namespace utils
                 {
                     return false;
                 }
-                bool pwd = (bValue.ToLower().Trim().Equals("true")) ? true : false;
-                return pwd;
+                return bValue.ToLower().Trim().Equals("true");
             }
             set
             {
@@ -1144,8 +1125,7 @@ namespace utils
                 if (String.IsNullOrEmpty(validate))
                     return false;
 
-                bool ret = (validate.ToLower().Trim().Equals("true")) ? true : false;
-                return ret;
+                return validate.ToLower().Trim().Equals("true");
             }
             // This setter neither checks b_ImpersonateUser nor calls the impersonator, so the
             // write uses the current identity's rights on HKLM.
