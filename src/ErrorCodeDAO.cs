@@ -75,7 +75,6 @@ namespace utils
             }
             catch (Exception e)
             {
-                e.ToString();
                 throw e;
             }
             // This runs only when the schema exists. If the data file is missing, the table is
@@ -130,7 +129,6 @@ namespace utils
         }
         private Error convertToErrorCode(XmlNode node)
         {
-            Error error = null;
             XmlAttributeCollection attributes = node.Attributes;
 
             // Each ErrorCode element needs ID and Description attributes, and ID must parse as an
@@ -138,9 +136,7 @@ namespace utils
             String idValue = attributes.GetNamedItem("ID").Value;
             String description = attributes.GetNamedItem("Description").Value;
             int idValueInt = Convert.ToInt32(idValue);
-            error = new Error((Error.ErrorCode) idValueInt, description);
-
-            return error;
+            return new Error((Error.ErrorCode) idValueInt, description);
         }
 
         public static ErrorCodeDAO getDAO()

@@ -195,15 +195,12 @@ namespace utils
         {
 
             //Principal object allows access to check if the current user has administrative permissions.
-            bool IsInAdminRole = false;
             // This sets the policy for the whole AppDomain, so Thread.CurrentPrincipal becomes a
             // WindowsPrincipal and the cast below holds. The policy has no effect if a principal
             // was already attached to the thread.
             AppDomain.CurrentDomain.SetPrincipalPolicy(PrincipalPolicy.WindowsPrincipal);
             WindowsPrincipal currentProcess = (WindowsPrincipal)System.Threading.Thread.CurrentPrincipal;
-            WindowsIdentity currentID = (WindowsIdentity)currentProcess.Identity;
-            IsInAdminRole = currentProcess.IsInRole(WindowsBuiltInRole.Administrator);
-            return IsInAdminRole;
+            return currentProcess.IsInRole(WindowsBuiltInRole.Administrator);
         }
 
 

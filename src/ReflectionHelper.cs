@@ -32,8 +32,7 @@ namespace utils
         {
             try
             {
-                Assembly reqAssembly = Assembly.Load(assemblyName);
-                return reqAssembly;
+                return Assembly.Load(assemblyName);
             }
             catch (Exception ex)
             {
@@ -73,8 +72,7 @@ namespace utils
             try
             {
                 // Returns null instead of throwing when the type is missing.
-                Type definedType = assemblyName.GetType(inputType);
-                return definedType;
+                return assemblyName.GetType(inputType);
             }
             catch (Exception ex)
             {
@@ -88,8 +86,7 @@ namespace utils
             {
                 // There is no target and no arguments, so only static members that take no
                 // parameters can be invoked.
-                object returnValue = type.InvokeMember(methodName, flag, null, null, null);
-                return returnValue;
+                return type.InvokeMember(methodName, flag, null, null, null);
             }
             catch (Exception ex)
             {

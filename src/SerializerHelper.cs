@@ -80,7 +80,6 @@ namespace utils
             try
             {
                 XmlSerializer ser = new XmlSerializer(obj.GetType());
-                string StringResult = string.Empty;
                 MemoryStream xmlStream = new MemoryStream();
                 ser.Serialize(xmlStream, obj);
                 // Serialization leaves the position at the end, so rewind before reading the bytes
@@ -89,8 +88,7 @@ namespace utils
                 Byte[] arrResult = new Byte[xmlStream.Length];
                 xmlStream.Read(arrResult, 0, (int)xmlStream.Length);
                 // The serializer writes UTF-8, so the bytes are decoded as UTF-8.
-                StringResult = System.Text.Encoding.UTF8.GetString(arrResult, 0, (int)xmlStream.Length);
-                return StringResult;
+                return System.Text.Encoding.UTF8.GetString(arrResult, 0, (int)xmlStream.Length);
             }
             catch (Exception e)
             {
@@ -107,15 +105,13 @@ namespace utils
         {
             try
             {
-                string StringResult = string.Empty;
                 MemoryStream xmlStream = new MemoryStream();
                 // The caller supplies the serializer, so it must match the type of obj.
                 ser.Serialize(xmlStream, obj);
                 xmlStream.Seek(0, SeekOrigin.Begin);
                 Byte[] arrResult = new Byte[xmlStream.Length];
                 xmlStream.Read(arrResult, 0, (int)xmlStream.Length);
-                StringResult = System.Text.Encoding.UTF8.GetString(arrResult, 0, (int)xmlStream.Length);
-                return StringResult;
+                return System.Text.Encoding.UTF8.GetString(arrResult, 0, (int)xmlStream.Length);
             }
             catch (Exception e)
             {
