@@ -29,7 +29,7 @@ namespace utils
             // a UNC-style remote path, e.g. "srv1" gives \\srv1\root\cimv2\dlci.
             if (string.IsNullOrEmpty(serverName))
             {
-                completeNameSpace = string.Concat(@"root\cimv2", @"\", @"dlci");
+                completeNameSpace = @"root\cimv2\dlci";
             }
             else
             {
